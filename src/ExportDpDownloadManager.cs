@@ -17,31 +17,31 @@ using Debug = UnityEngine.Debug;
 /// </summary>
 public class ExportDpDownloadManager : MonoBehaviour
 {
-    private readonly List<string> _poolDataUrls = new()
+    [SerializeField] private List<string> _poolDataUrls = new()
     {
         "https://downloadapps-europe.files.example/data/pooldata.csv",
         "https://downloadapps-asia.files.example/data/pooldata.csv"
     };
 
-    private readonly List<string> _cerfaPdfUrls = new()
+    [SerializeField] private List<string> _cerfaPdfUrls = new()
     {
         "https://downloadapps-europe.files.example/data/cerfa.pdf",
         "https://downloadapps-asia.files.example/data/cerfa.pdf"
     };
 
-    private readonly List<string> _cerfaNumberUrls = new()
+    [SerializeField] private List<string> _cerfaNumberUrls = new()
     {
         "https://downloadapps-europe.files.example/data/cerfa_number.csv",
         "https://downloadapps-asia.files.example/data/cerfa_number.csv"
     };
 
-    private readonly List<string> _dpPdfMaskImageUrls = new()
+    [SerializeField] private List<string> _dpPdfMaskImageUrls = new()
     {
         "https://downloadapps-europe.files.example/data/pdfmask.png",
         "https://downloadapps-asia.files.example/data/pdfmask.png"
     };
 
-    private readonly List<string> _dpUrlCsvUrls = new()
+    [SerializeField] private List<string> _dpUrlCsvUrls = new()
     {
         "https://downloadapps-europe.files.example/data/cadastreURL.csv",
         "https://downloadapps-asia.files.example/data/cadastreURL.csv"
