@@ -17,11 +17,15 @@ namespace UnityEngine
         /// <summary>The typed input; NativePanels reads the chosen path from it too.</summary>
         public static TextReader In { get; private set; } = Console.In;
 
-        /// <summary>Starts the scene if it is not running yet, then runs each command until the input ends or says quit.</summary>
+        /// <summary>Starts the scene and runs its first frame if it is not running yet, then runs each command until the input ends or says quit.</summary>
         public static void Run(TextReader input)
         {
             In = input;
-            if (!EngineLoop.Running) EngineLoop.Begin();
+            if (!EngineLoop.Running)
+            {
+                EngineLoop.Begin();
+                EngineLoop.Frame();
+            }
             string line;
             while ((line = input.ReadLine()) != null && line.Trim() != "quit")
             {

@@ -1,0 +1,126 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using OneShot.Managers;
+using OneShot.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Builds what the Unity scene holds: a Canvas with its camera and raycaster, an EventSystem and one object for each
+/// of the project's components, whose empty serialized references are then filled as the scene would fill them.
+/// Nothing runs until the player starts.
+/// </summary>
+public static class Scene
+{
+    public static void Build(string serverUrl, string persistentDataPath)
+    {
+        EngineLoop.Reset();
+        Application.persistentDataPath = persistentDataPath;
+
+        var canvas = new GameObject("Canvas", typeof(Canvas), typeof(GraphicRaycaster));
+        var canvasRect = (RectTransform)canvas.transform;
+        canvasRect.sizeDelta = new Vector2(Screen.width, Screen.height);
+        canvasRect.localPosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        canvas.GetComponent<Canvas>().worldCamera = new GameObject("Camera", typeof(Camera)).GetComponent<Camera>();
+        new GameObject("EventSystem", typeof(EventSystem));
+
+        var manager = new GameObject("GameManager", typeof(GameManager), typeof(ExportDpDownloadManager));
+        Add<LibraryImageButton>(canvas, typeof(Image), typeof(Button));
+        Add<UIRotateConstant>(canvas);
+        Add<SetTextM>(canvas);
+        Add<SetLogoInfoText>(canvas);
+
+        foreach (var component in Object.FindObjectsOfType<MonoBehaviour>(true)) Fill(component);
+
+        // No company logo is set in this scene.
+        Set(manager.GetComponent<GameManager>(), "logo", null);
+
+        // Both mirrors of each list point at the download server, same paths.
+        var downloads = manager.GetComponent<ExportDpDownloadManager>();
+        foreach (var field in typeof(ExportDpDownloadManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                     .Where(f => f.FieldType == typeof(List<string>)))
+        {
+            var urls = (List<string>)field.GetValue(downloads);
+            for (int i = 0; i < urls.Count; i++) urls[i] = serverUrl.TrimEnd('/') + new Uri(urls[i]).AbsolutePath;
+        }
+    }
+
+    static T Add<T>(GameObject parent, params Type[] with) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name, with.Append(typeof(T)).ToArray());
+        go.transform.SetParent(parent.transform);
+        return go.GetComponent<T>();
+    }
+
+    /// <summary>
+    /// Fills each empty serialized reference: a project type gets the scene's object of that type (an array or list
+    /// all of them); a UI or engine type a new child object named after the field; a texture or sprite a blank
+    /// placeholder.
+    /// </summary>
+    static void Fill(MonoBehaviour component)
+    {
+        for (var type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+        {
+            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!field.IsPublic && !field.IsDefined(typeof(SerializeField))) continue;
+                var value = field.GetValue(component);
+                var many = field.FieldType.IsArray || field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                var element = field.FieldType.IsArray ? field.FieldType.GetElementType() : many ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
+                if (!typeof(Object).IsAssignableFrom(element) || (many ? value != null && ((ICollection)value).Count > 0 : (Object)value != null)) continue;
+                if (element.Assembly == typeof(GameManager).Assembly)
+                {
+                    var found = Object.FindObjectsOfType<MonoBehaviour>(true).Where(element.IsInstanceOfType).ToArray();
+                    if (!many) field.SetValue(component, found.FirstOrDefault());
+                    else if (field.FieldType.IsArray)
+                    {
+                        var array = Array.CreateInstance(element, found.Length);
+                        Array.Copy(found, array, found.Length);
+                        field.SetValue(component, array);
+                    }
+                    else
+                    {
+                        var list = (IList)Activator.CreateInstance(field.FieldType);
+                        foreach (var item in found) list.Add(item);
+                        field.SetValue(component, list);
+                    }
+                }
+                else if (many) continue;
+                else if (element == typeof(Texture2D) || element == typeof(Texture)) field.SetValue(component, Blank());
+                else if (element == typeof(Sprite)) field.SetValue(component, Sprite.Create(Blank(), new Rect(0, 0, 32, 32), Vector2.zero));
+                else
+                {
+                    var child = new GameObject(field.Name);
+                    child.transform.SetParent(component.transform);
+                    field.SetValue(component, element == typeof(GameObject) ? child
+                        : child.GetComponent(element) ?? child.AddComponent(element));
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// A blank, opaque white picture.
+    /// </summary>
+    public static Texture2D Blank(int width = 32, int height = 32)
+    {
+        var texture = new Texture2D(width, height);
+        texture.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), width * height).ToArray());
+        return texture;
+    }
+
+    /// <summary>
+    /// Sets a serialized field by hand, as the scene's inspector does.
+    /// </summary>
+    public static void Set(object component, string field, object value)
+    {
+        var type = component.GetType();
+        while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null) type = type.BaseType;
+        type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+    }
+}

@@ -1,0 +1,1 @@
+public enum ShapeType { Rectangle, Circle, Line, Text, MeasureArrow, PointOfView, Pool }

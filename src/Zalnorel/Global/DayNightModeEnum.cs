@@ -1,0 +1,8 @@
+namespace Zalnorel.Global
+{
+    public enum DayNightModeEnum
+    {
+        Day,
+        Night
+    }
+}
