@@ -34,11 +34,33 @@ public static class Scene
         Add<UIRotateConstant>(canvas);
         Add<SetTextM>(canvas);
         Add<SetLogoInfoText>(canvas);
+        var photo = Add<LaodPhoto>(canvas);
+        var tabDp = Add<Tab_DP>(canvas);
+        Add<TextureSource>(canvas);
+        Add<LightConfiguration>(canvas);
 
         foreach (var component in Object.FindObjectsOfType<MonoBehaviour>(true)) Fill(component);
 
         // No company logo is set in this scene.
         Set(manager.GetComponent<GameManager>(), "logo", null);
+
+        // The picture panels: two PDF slots holding a page each, three image slots, one logo image on the DP pages.
+        Set(photo, "listPDFToRepalce", Enumerable.Range(1, 2).Select(i => Image(photo, "pdf" + i, 200, 283, Blank())).ToList());
+        Set(photo, "imagesToSaveLoadArray", Enumerable.Range(1, 3).Select(i => Image(photo, "image" + i, 400, 300, null)).ToArray());
+        Set(tabDp, "logoImages", new[] { Image(tabDp, "logoImage", 200, 100, null) });
+        foreach (var (field, width, height) in new[] { ("imageWithPool", 400, 300), ("imageWithPoolSizeRefrence", 400, 300),
+                     ("imageWithoutPool", 400, 300), ("imageWithoutPoolSizeRefrence", 400, 300), ("originalImageDP7", 600, 400),
+                     ("imageSizeRefRectDP7", 600, 400), ("pdf", 200, 283), ("logo", 200, 100), ("logoMini", 100, 50) })
+            ((RectTransform)photo.transform.Find(field)).sizeDelta = new Vector2(width, height);
+
+        // Buttons the inspector wires to LaodPhoto's other public loaders.
+        RawImage Slot(string name) => photo.transform.Find(name).GetComponent<RawImage>();
+        Button(photo, "changeImageButton", () => photo.ChangeImage(Slot("image1")));
+#pragma warning disable CS0612
+        Button(photo, "changePdf1Button", () => photo.ChangePDF(1));
+        Button(photo, "changePdf2Button", () => photo.ChangePDF(2));
+        Button(photo, "changeImageDP3Button", () => photo.ChangeImageDP3(Slot("originalImageDP7")));
+#pragma warning restore CS0612
 
         // Both mirrors of each list point at the download server, same paths.
         var downloads = manager.GetComponent<ExportDpDownloadManager>();
@@ -102,6 +124,22 @@ public static class Scene
                 }
             }
         }
+    }
+
+    static void Button(Component parent, string name, UnityEngine.Events.UnityAction onClick)
+    {
+        var button = new GameObject(name, typeof(Image), typeof(Button));
+        button.transform.SetParent(parent.transform);
+        button.GetComponent<Button>().onClick.AddListener(onClick);
+    }
+
+    static RawImage Image(Component parent, string name, float width, float height, Texture texture)
+    {
+        var image = new GameObject(name, typeof(RawImage)).GetComponent<RawImage>();
+        image.transform.SetParent(parent.transform);
+        image.rectTransform.sizeDelta = new Vector2(width, height);
+        image.texture = texture;
+        return image;
     }
 
     /// <summary>

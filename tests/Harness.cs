@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -50,6 +51,19 @@ public static class Harness
             Thread.Sleep(5);
         }
     }
+
+    /// <summary>Writes a PNG of that size, opaque red, and gives its path.</summary>
+    public static string Picture(int width, int height)
+    {
+        var texture = new Texture2D(width, height);
+        texture.SetPixels(Enumerable.Repeat(Color.red, width * height).ToArray());
+        var path = Path.Combine(Path.GetTempPath(), "dp-tests", $"picture{width}x{height}.png");
+        File.WriteAllBytes(path, texture.EncodeToPNG());
+        return path;
+    }
+
+    public static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 
     public static string Persistent(string file) => Path.Combine(Application.persistentDataPath, file);
 

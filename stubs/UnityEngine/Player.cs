@@ -15,7 +15,7 @@ namespace UnityEngine
     public static class Player
     {
         /// <summary>The typed input; NativePanels reads the chosen path from it too.</summary>
-        public static TextReader In { get; private set; } = Console.In;
+        public static TextReader In { get; set; } = Console.In;
 
         /// <summary>Starts the scene and runs its first frame if it is not running yet, then runs each command until the input ends or says quit.</summary>
         public static void Run(TextReader input)
