@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using OneShot.Managers;
+using OneShot.Mode2d.GeoLocation;
 using OneShot.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -39,6 +40,51 @@ public static class Scene
         Add<TextureSource>(canvas);
         Add<LightConfiguration>(canvas);
 
+        // The DP1 page: the page area where shapes go (screen x 660 to 1260, y 140 to 940), the movable circle, the
+        // map objects, one shape prefab of each type under an inactive holder and a side panel for each shape type.
+        // The circle comes first, so that it takes a press before the page's Update does, as a drag from the event
+        // system would.
+        Place(Add<MovableObjectScript>(canvas, typeof(Image)), 100, 100, 120, 120);
+        var dp1 = Add<Tab_DP1>(canvas);
+        ((RectTransform)dp1.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        Add<GeoLocationView>(canvas);
+        Add<GeoMapUiController>(canvas);
+        Add<Mode2D_mapCanvas>(canvas);
+        ((RectTransform)Add<PdfInnerRect>(dp1.gameObject).transform).sizeDelta = new Vector2(600, 800);
+        var prefabs = new GameObject("ShapePrefabs");
+        prefabs.SetActive(false);
+        foreach (var type in Enum.GetValues<ShapeType>())
+        {
+            var shape = (ShapeDP)Add(type switch
+            {
+                ShapeType.Rectangle or ShapeType.Circle or ShapeType.Pool => typeof(StandardShape),
+                ShapeType.Line or ShapeType.MeasureArrow => typeof(LineShape),
+                ShapeType.Text => typeof(ReSizableInputTextRect),
+                _ => typeof(ShapeDP),
+            }, prefabs, typeof(Image));
+            shape.name = type + "Shape";
+            shape.shapeType = type;
+            ((RectTransform)shape.transform).sizeDelta = type is ShapeType.Line or ShapeType.MeasureArrow ? new Vector2(120, 4) : new Vector2(80, 40);
+            if (type == ShapeType.PointOfView) shape.gameObject.AddComponent<PointOfViewObject>();
+        }
+        var panelTypes = new[] { typeof(RectangleShapeSelectUi), typeof(CircleShapeSelectUi), typeof(LineShapeSelectUi),
+            typeof(DP2_TextInputHolder), typeof(MeasureArrowSelectUi), typeof(PointOfViewSelectUI) };
+        for (int i = 0; i < panelTypes.Length; i++)
+        {
+            var type = (ShapeType)i;
+            var panel = Place(Add(panelTypes[i], canvas), 760, 450 - i * 150, 360, 140);
+            Set(panel, "shapeType", type);
+            var buttons = new GameObject(type + "Buttons", typeof(UiButton));
+            buttons.transform.SetParent(panel.transform);
+            Set(panel, "addButton", Place(Button(buttons, "add" + type + "Button"), -120, 0, 80, 40));
+            Set(panel, "colorButtons", new[] { Color.red, Color.black }.Select((color, n) =>
+            {
+                var button = Place(Button(buttons, (n == 0 ? "red" : "black") + type + "Button"), n * 60, 0, 40, 40);
+                button.GetComponent<Image>().color = color;
+                return button;
+            }).ToArray());
+        }
+
         foreach (var component in Object.FindObjectsOfType<MonoBehaviour>(true)) Fill(component);
 
         // No company logo is set in this scene.
@@ -55,12 +101,20 @@ public static class Scene
 
         // Buttons the inspector wires to LaodPhoto's other public loaders.
         RawImage Slot(string name) => photo.transform.Find(name).GetComponent<RawImage>();
-        Button(photo, "changeImageButton", () => photo.ChangeImage(Slot("image1")));
+        Button(photo, "loadImage1Button", () => photo.ChangeImage(Slot("image1")));
 #pragma warning disable CS0612
         Button(photo, "changePdf1Button", () => photo.ChangePDF(1));
         Button(photo, "changePdf2Button", () => photo.ChangePDF(2));
         Button(photo, "changeImageDP3Button", () => photo.ChangeImageDP3(Slot("originalImageDP7")));
 #pragma warning restore CS0612
+
+        // The DP1 page's hand-set parts: hidden panels and cursor, the scale list above the circle (it opens over
+        // it), the map image, the custom picture's frame.
+        foreach (var panel in Object.FindObjectsOfType<SelectUiBase>(true)) panel.transform.Find("propertiesPanel").gameObject.SetActive(false);
+        dp1.transform.Find("mouseIconImage").gameObject.SetActive(false);
+        Place(dp1.transform.Find("dp1ScaleDropdown"), 100, 250, 160, 30).gameObject.AddComponent<EventTrigger>();
+        Place(Object.FindObjectOfType<GeoMapUiController>().transform.Find("mapImage"), 0, 0, 640, 640);
+        Place(dp1.transform.Find("customRawImageRect"), 0, 0, 600, 800);
 
         // Both mirrors of each list point at the download server, same paths.
         var downloads = manager.GetComponent<ExportDpDownloadManager>();
@@ -72,11 +126,24 @@ public static class Scene
         }
     }
 
-    static T Add<T>(GameObject parent, params Type[] with) where T : Component
+    static T Add<T>(GameObject parent, params Type[] with) where T : Component => (T)Add(typeof(T), parent, with);
+
+    static Component Add(Type type, GameObject parent, params Type[] with)
     {
-        var go = new GameObject(typeof(T).Name, with.Append(typeof(T)).ToArray());
+        var go = new GameObject(type.Name, with.Append(type).ToArray());
         go.transform.SetParent(parent.transform);
-        return go.GetComponent<T>();
+        return go.GetComponent(type);
+    }
+
+    /// <summary>
+    /// Sets the local position and size of the component's rect.
+    /// </summary>
+    static T Place<T>(T component, float x, float y, float width, float height) where T : Component
+    {
+        var rect = (RectTransform)component.transform;
+        rect.localPosition = new Vector3(x, y);
+        rect.sizeDelta = new Vector2(width, height);
+        return component;
     }
 
     /// <summary>
@@ -126,11 +193,12 @@ public static class Scene
         }
     }
 
-    static void Button(Component parent, string name, UnityEngine.Events.UnityAction onClick)
+    static Button Button(object parent, string name, UnityEngine.Events.UnityAction onClick = null)
     {
-        var button = new GameObject(name, typeof(Image), typeof(Button));
-        button.transform.SetParent(parent.transform);
-        button.GetComponent<Button>().onClick.AddListener(onClick);
+        var button = new GameObject(name, typeof(Image), typeof(Button)).GetComponent<Button>();
+        button.transform.SetParent(((parent as Component)?.gameObject ?? (GameObject)parent).transform);
+        if (onClick != null) button.onClick.AddListener(onClick);
+        return button;
     }
 
     static RawImage Image(Component parent, string name, float width, float height, Texture texture)

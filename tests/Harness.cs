@@ -62,6 +62,10 @@ public static class Harness
         return path;
     }
 
+    /// <summary>The component T of the scene's object of that name, active or not.</summary>
+    public static T Named<T>(string name) =>
+        UnityEngine.Object.FindObjectsOfType<Transform>(true).First(t => t.name == name).GetComponent<T>();
+
     public static T Field<T>(object owner, string name) =>
         (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 
