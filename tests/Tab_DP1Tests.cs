@@ -71,13 +71,14 @@ public class Tab_DP1Tests
         Player.Run("click changeImageButton\n\nclick changeImageFromPDFButton\n");
         Assert.True(Page.GetBgImageToggleValue());
 
-        Player.Run("click changeImageButton\n" + Harness.Picture(300, 600) + "\nwait 0.2");
+        Player.Run("click changeImageButton\n" + Harness.Picture(300, 600));
+        Harness.Until(() => Harness.Named<RawImage>("customRawImage").texture != null);
         Assert.False(Page.GetBgImageToggleValue());
         Assert.True(Named("customRawImage").activeSelf && Named("dp1ScaleDropdown").activeSelf);
         Assert.False(Named("mapRawImage").activeSelf);
         Assert.Equal(new Vector2(400, 800), ((RectTransform)Named("customRawImage").transform).sizeDelta);
 
-        Player.Run("click bgImageToggle\nclick changeImageFromPDFButton\n" + Path.Combine(Harness.Root, "stubs/downloads/data/cerfa.pdf") + "\nwait 0.2");
+        Player.Run("click bgImageToggle\nclick changeImageFromPDFButton\n" + Path.Combine(Harness.Root, "stubs/downloads/data/cerfa.pdf"));
         Assert.False(Page.GetBgImageToggleValue());
         Assert.Equal(1190, Harness.Named<RawImage>("customRawImage").texture.width);
     }

@@ -81,7 +81,7 @@ namespace UnityEngine
                         Thread.Sleep(16);
                     }
                     break;
-                case "show": Console.WriteLine(Show(Find(words[1]))); return;
+                case "show": Console.WriteLine(Show(Find(words[1], true))); return;
                 default: throw new FormatException("unknown command");
             }
             EngineLoop.Frame();
@@ -94,9 +94,9 @@ namespace UnityEngine
             EngineLoop.Frame();
         }
 
-        static GameObject Find(string name) =>
-            Object.FindObjectsOfType<Transform>(false).FirstOrDefault(t => t.name == name)?.gameObject
-            ?? throw new ArgumentException("no active object named " + name);
+        static GameObject Find(string name, bool includeInactive = false) =>
+            Object.FindObjectsOfType<Transform>(includeInactive).FirstOrDefault(t => t.name == name)?.gameObject
+            ?? throw new ArgumentException("no object named " + name + (includeInactive ? "" : " is active"));
 
         /// <summary>A pointer click: the object's EventTrigger, Button, Toggle and TMP_Dropdown each take it.</summary>
         static void Click(GameObject target)
