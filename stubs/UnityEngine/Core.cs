@@ -219,8 +219,7 @@ namespace UnityEngine
 
         /// <summary>Runs the routine to its first yield now; EngineLoop resumes it.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
-        public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, routine);
+        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
     }
 
     public class Transform : Component, IEnumerable
@@ -257,8 +256,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }

@@ -199,9 +199,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine only)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var co in coroutines.Where(c => c.owner == owner && (only == null || c == only))) co.done = true;
+            foreach (var co in coroutines.Where(c => c.owner == owner)) co.done = true;
         }
 
         static void ResumeCoroutines(bool endOfFrame)

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
@@ -119,7 +118,7 @@ namespace UnityEngine
         public static int FloorToInt(float v) => (int)Math.Floor(v);
     }
 
-    public enum KeyCode { None, Space, Delete, Escape, UpArrow, DownArrow, RightArrow, LeftArrow, Return }
+    public enum KeyCode { None, Space, Delete, Escape, UpArrow, DownArrow, RightArrow, LeftArrow }
 
     /// <summary>Set by the player between frames; Down and Up last one frame.</summary>
     public static class Input

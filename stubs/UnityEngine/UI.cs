@@ -17,7 +17,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction> _listeners = new();
         public void AddListener(UnityAction call) => _listeners.Add(call);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke() { foreach (var call in _listeners.ToList()) call(); }
     }
 
@@ -25,7 +24,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction<T0>> _listeners = new();
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke(T0 arg0) { foreach (var call in _listeners.ToList()) call(arg0); }
     }
 }
