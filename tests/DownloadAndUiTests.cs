@@ -14,8 +14,7 @@ public class DownloadAndUiTests
     {
         foreach (var name in new[] { "_poolDataUrls", "_cerfaPdfUrls", "_cerfaNumberUrls", "_dpPdfMaskImageUrls", "_dpUrlCsvUrls" })
         {
-            var urls = (List<string>)typeof(ExportDpDownloadManager).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(Object.FindObjectOfType<ExportDpDownloadManager>());
+            var urls = Harness.Field<List<string>>(Object.FindObjectOfType<ExportDpDownloadManager>(), name);
             urls[mirror] = serverUrl + new System.Uri(urls[mirror]).AbsolutePath.TrimStart('/');
         }
     }
