@@ -658,6 +658,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
                      ImgUtils.Point(_textureTemp, (int) newSize.width, (int) newSize.height, true);
                      _textureTemp.Apply();
                  }
+                 ResizeImage(imageToReplace, _textureTemp);
                  
                  www.Dispose();
                  yield return new WaitForEndOfFrame();

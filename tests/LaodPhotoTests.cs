@@ -215,10 +215,12 @@ public class LaodPhotoTests
         finally { LaodPhoto.OnChangePDFImage -= onPdf; }
         Photo.ChangeImageDP3(Image(Photo, "image1"));
 #pragma warning restore CS0612
-        Harness.Until(() => Image(Photo, "pdf2").texture.width == 600 && Harness.Field<Texture2D>(Photo, "_textureTemp")?.height == 960);
+        Harness.Until(() => Image(Photo, "pdf2").texture.width == 600 && Image(Photo, "image1").texture?.height == 960);
 
         Assert.Equal(2, changed);
         Assert.Equal(849, Image(Photo, "pdf2").texture.height);
+        Assert.Equal(1920, Image(Photo, "image1").texture.width);
+        Assert.Equal(new Vector2(400, 200), Image(Photo, "image1").rectTransform.sizeDelta);
     }
 
     [Fact]
