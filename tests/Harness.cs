@@ -52,13 +52,11 @@ public static class Harness
         }
     }
 
-    /// <summary>Writes a PNG of that size, opaque red, and gives its path.</summary>
+    /// <summary>Writes a blank PNG of that size and gives its path.</summary>
     public static string Picture(int width, int height)
     {
-        var texture = new Texture2D(width, height);
-        texture.SetPixels(Enumerable.Repeat(Color.red, width * height).ToArray());
         var path = Path.Combine(Path.GetTempPath(), "dp-tests", $"picture{width}x{height}.png");
-        File.WriteAllBytes(path, texture.EncodeToPNG());
+        File.WriteAllBytes(path, Scene.Blank(width, height).EncodeToPNG());
         return path;
     }
 
