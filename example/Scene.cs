@@ -225,8 +225,9 @@ public static class Scene
     /// </summary>
     public static void Set(object component, string field, object value)
     {
-        var type = component.GetType();
-        while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null) type = type.BaseType;
-        type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+        FieldInfo info = null;
+        for (var type = component.GetType(); info == null; type = type.BaseType)
+            info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        info.SetValue(component, value);
     }
 }
