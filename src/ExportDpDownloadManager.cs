@@ -54,6 +54,7 @@ public class ExportDpDownloadManager : MonoBehaviour
     private bool _cerfaNumberLoaded = false;
 
     private bool _dpPdfMaskImageLoaded = false;
+    private bool _dpUrlCsvLoaded = false;
 
     /// <summary>
     /// The five downloads run at the same time with no set order. Each one only sets its own loaded
@@ -373,7 +374,7 @@ public class ExportDpDownloadManager : MonoBehaviour
         else
         {
             Debug.Log("DP csv saved to: " + savePath);
-            _dpPdfMaskImageLoaded = true;
+            _dpUrlCsvLoaded = true;
         }
     }
 

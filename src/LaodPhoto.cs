@@ -18,7 +18,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
     [SerializeField] RectTransform imageWithoutPoolSizeRefrence;
     [SerializeField] RawImage imageWithPool;
     [SerializeField] RectTransform imageWithPoolSizeRefrence;
-    private string defaultPDFpath = Application.streamingAssetsPath + "/EmptyPDF";
+    private string defaultPDFpath => Application.streamingAssetsPath + "/EmptyPDF";
 
     [Space]
     [SerializeField] private RawImage originalImageDP7;

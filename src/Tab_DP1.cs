@@ -112,7 +112,7 @@ public class Tab_DP1 : DpShapeSpawner
             customRawImage.gameObject.SetActive(!value);
             mapRawImage.gameObject.SetActive(value);
             dp1ScaleDropdown.gameObject.SetActive(!value);
-            IsAutoDpImageMode = true;
+            IsAutoDpImageMode = value;
         });
         // Invoking once with the current state applies the same visibility rules at startup that a
         // user toggle would, without waiting for a change event.

@@ -60,6 +60,17 @@ public class DownloadAndUiTests
     }
 
     [Fact]
+    public void The_cadastre_file_arriving_leaves_an_old_mask_file_unloaded()
+    {
+        Harness.Build("http://127.0.0.1:9/");
+        File.Copy(Path.Combine(Harness.Root, "stubs", "downloads", "data", "pdfmask.png"), Harness.Persistent("pdfmask.png"));
+        Harness.Field<List<string>>(Object.FindObjectOfType<ExportDpDownloadManager>(), "_dpUrlCsvUrls")[1] = Harness.ServerUrl + "data/cadastreURL.csv";
+        EngineLoop.Begin();
+        Harness.Until(() => Harness.Log.ToString().Contains("DP csv saved"));
+        Assert.Null(Downloads.GetPdfMaskImage());
+    }
+
+    [Fact]
     public void A_library_button_click_calls_back_with_its_index_and_shows_its_texture()
     {
         Harness.Build();

@@ -65,7 +65,7 @@ public class Tab_DP1Tests
     public void The_background_toggle_switches_map_and_custom_picture_which_the_loaders_fill_unless_cancelled()
     {
         Start("http://127.0.0.1:9/");
-        Assert.True(Named("mapRawImage").activeSelf);
+        Assert.True(Named("mapRawImage").activeSelf && Page.IsAutoDpImageMode);
         Assert.False(Named("customRawImage").activeSelf || Named("dp1ScaleDropdown").activeSelf);
 
         Player.Run("click changeImageButton\n\nclick changeImageFromPDFButton\n");
@@ -73,7 +73,7 @@ public class Tab_DP1Tests
 
         Player.Run("click changeImageButton\n" + Harness.Picture(300, 600));
         Harness.Until(() => Harness.Named<RawImage>("customRawImage").texture != null);
-        Assert.False(Page.GetBgImageToggleValue());
+        Assert.False(Page.GetBgImageToggleValue() || Page.IsAutoDpImageMode);
         Assert.True(Named("customRawImage").activeSelf && Named("dp1ScaleDropdown").activeSelf);
         Assert.False(Named("mapRawImage").activeSelf);
         Assert.Equal(new Vector2(400, 800), ((RectTransform)Named("customRawImage").transform).sizeDelta);

@@ -147,7 +147,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(required.type) == null) AddComponent(required.type);
-            var component = (Component)Activator.CreateInstance(type, true);
+            Component component;
+            try { Application.constructing = true; component = (Component)Activator.CreateInstance(type, true); }
+            finally { Application.constructing = false; }
             component.gameObject = this;
             components.Add(component);
             if (component is MonoBehaviour behaviour && behaviour.isActiveAndEnabled) EngineLoop.ActiveChanged(behaviour);

@@ -310,7 +310,12 @@ namespace UnityEngine
             set => _persistentDataPath = Directory.CreateDirectory(value).FullName;
         }
 
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        /// <summary>Set while a component is constructed, when the engine refuses the path, as in a field initializer.</summary>
+        internal static bool constructing;
+
+        public static string streamingAssetsPath => constructing
+            ? throw new InvalidOperationException("get_streamingAssetsPath is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.")
+            : Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         /// <summary>The browser is outside the stand-in: the address is printed.</summary>
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
