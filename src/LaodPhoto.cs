@@ -200,10 +200,8 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
 
         if (!string.IsNullOrEmpty(s))
         {
-            StartCoroutine(LoadStandaloneImg(s, imageToReplace, refRect));
-            // Reports true as soon as the load coroutine has started, not when it finishes, so the
-            // texture may not be assigned yet when the callback runs.
-            onCompleted?.Invoke(true);
+            // The load coroutine reports whether the picture loaded once it has been assigned.
+            StartCoroutine(LoadStandaloneImg(s, imageToReplace, refRect, onCompleted));
 
         }
         else
@@ -228,7 +226,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
         }
     }
 
-    IEnumerator LoadStandaloneImg(string s, RawImage imageToReplace, RectTransform refRect = null) 
+    IEnumerator LoadStandaloneImg(string s, RawImage imageToReplace, RectTransform refRect = null, Action<bool> onCompleted = null) 
     {
         Uri uri = new Uri(s);
         using (WWW www = new WWW(uri.AbsoluteUri)) 
@@ -259,11 +257,13 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
                 {
                     ResizeImage(imageToReplace, _textureTemp);
                 }
+                onCompleted?.Invoke(true);
                 
                 www.Dispose();
                 yield return new WaitForEndOfFrame();
             } else {
                 Debug.Log ("LoadStandaloneImg logo: " + www.error);
+                onCompleted?.Invoke(false);
             }
 
             // The memory cleanup runs on both the success and the error path.
@@ -425,6 +425,9 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
                         // Cropping comes after masking, so the trim follows the mask's transparent
                         // border rather than the page's own content.
                         Texture2D cropped = CropToVisible(masked); // crop direto do masked
+                        // Frees the intermediate textures that are not the one shown.
+                        if (masked != cropped) Destroy(masked);
+                        if (rendered != masked && rendered != cropped) Destroy(rendered);
 
                         // --- APLICA NO RAWIMAGE ---
                         imageToReplace.texture = cropped;
@@ -710,7 +713,12 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
 
                  // Renders at qualityLevel (3) times the pdf panel size, so a 200x280 panel yields
                  // a 600x840 texture.
-                 var texture = new Paroxe.PdfRenderer.PDFRenderer().RenderPageToTexture(document.GetPage(0), (int)(pdfSize.x * qualityLevel), (int)(pdfSize.y * qualityLevel));
+                 var page = document.GetPage(0);
+                 var renderer = new Paroxe.PdfRenderer.PDFRenderer();
+                 var texture = renderer.RenderPageToTexture(page, (int)(pdfSize.x * qualityLevel), (int)(pdfSize.y * qualityLevel));
+                 renderer.Dispose();
+                 page.Dispose();
+                 document.Dispose();
                  
                  texture.filterMode = FilterMode.Bilinear;
                  texture.anisoLevel = 8;

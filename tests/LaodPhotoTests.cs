@@ -117,7 +117,7 @@ public class LaodPhotoTests
         Photo.ChangeImage(Image(Photo, "image3"), results.Add);
         Harness.Until(() => Image(Photo, "image2").texture.height == 600 && Image(Photo, "image1").texture.width == 800);
 
-        Assert.Equal(new[] { true, false }, results);
+        Assert.Equal(new[] { false, true }, results);
         Assert.Equal(new Vector2(600, 150), Image(Photo, "image1").rectTransform.sizeDelta);
         Assert.Equal(new Vector2(150, 300), Image(Photo, "image2").rectTransform.sizeDelta);
     }
