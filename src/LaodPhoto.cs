@@ -132,8 +132,6 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
         
         if (tempTexture2D != null)
         {
-            // The texture allocated here is replaced on the next line by the loaded texture.
-            _textureTemp = new Texture2D(tempTexture2D.width, tempTexture2D.height);
             _textureTemp = tempTexture2D;
             
             // Caps the reloaded logo at 1920x1080 while preserving its ratio before it feeds both
@@ -292,7 +290,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
         {
             newSize = new Vector2 ((int)(size.x * (tex.width / aspectRatio.x) / (tex.height / aspectRatio.y)), (int)size.y);
         }
-        rectTransform.sizeDelta = new Vector2(newSize.x, newSize.y);
+        rectTransform.sizeDelta = newSize;
         rawImage.texture = tex;
     }
 
@@ -300,7 +298,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
     {
         RectTransform rectTransform = rawImage.GetComponent<RectTransform>();
         float texAspectRatio = (tex.width / aspectRatio.x) / (tex.height / aspectRatio.y);
-        Vector2 newSize = Vector2.zero;
+        Vector2 newSize;
         if (texAspectRatio > 1.0)
         {
             newSize = new Vector2 ((int)customSize.x, (int)(customSize.y * (tex.height / aspectRatio.y) / (tex.width / aspectRatio.x)));
@@ -309,7 +307,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
         {
             newSize = new Vector2 ((int)(customSize.x * (tex.width / aspectRatio.x) / (tex.height / aspectRatio.y)), (int)customSize.y);
         }
-        rectTransform.sizeDelta = new Vector2(newSize.x, newSize.y);
+        rectTransform.sizeDelta = newSize;
         rawImage.texture = tex;
     }
 
@@ -319,7 +317,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
         // Fits the texture inside maxWidth x maxHeight while keeping its own aspect ratio. For a
         // 1000x500 texture in 400x300, 2.0 > 1.33, so the result is 400x200. A maxHeight of zero
         // makes maxAspectRatio infinite or not a number.
-        float texAspectRatio = (float)tex.width / (float)tex.height;
+        float texAspectRatio = (float)tex.width / tex.height;
         float maxAspectRatio = maxWidth / maxHeight;
 
         Vector2 newSize;
@@ -436,7 +434,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
                         
                         if (refRect != null)
                         {
-                            ResizeImageWithMaxConstraints(imageToReplace, (Texture2D)imageToReplace.texture, refRect.sizeDelta.x, refRect.sizeDelta.y);
+                            ResizeImageWithMaxConstraints(imageToReplace, cropped, refRect.sizeDelta.x, refRect.sizeDelta.y);
                         }
                     }
                     else
@@ -696,10 +694,10 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
              
              if (string.IsNullOrEmpty(www.error)) {
 
-                 Paroxe.PdfRenderer.PDFDocument document;
+                 PDFDocument document;
                  try
                  {
-                     document = new Paroxe.PdfRenderer.PDFDocument(s, "");    // If you don't know the password of the pdf file,
+                     document = new PDFDocument(s, "");    // If you don't know the password of the pdf file,
                                                                          // put an empty string instead
                                                                          // If you are unlucky and the PDF file does not load
                                                                          // (which could happen  because it is corrupted)
@@ -708,13 +706,13 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
                  {
                      // If the chosen file cannot be opened, the bundled EmptyPDF is rendered
                      // instead.
-                     document = new Paroxe.PdfRenderer.PDFDocument(defaultPDFpath, "");
+                     document = new PDFDocument(defaultPDFpath, "");
                  }
 
                  // Renders at qualityLevel (3) times the pdf panel size, so a 200x280 panel yields
                  // a 600x840 texture.
                  var page = document.GetPage(0);
-                 var renderer = new Paroxe.PdfRenderer.PDFRenderer();
+                 var renderer = new PDFRenderer();
                  var texture = renderer.RenderPageToTexture(page, (int)(pdfSize.x * qualityLevel), (int)(pdfSize.y * qualityLevel));
                  renderer.Dispose();
                  page.Dispose();
@@ -784,8 +782,6 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
 
      void ResizeLogo(Texture2D tex)
      {
-         RectTransform rectTransform = logo.GetComponent<RectTransform>();
-         
          // Same fit as ResizeImage, but normalized by the logo rect's own size rather than 4:3.
          // With a 200x100 logo rect and a 300x300 texture the ratio is 1.5/3 = 0.5, so the logo
          // becomes 100x100.
@@ -800,7 +796,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
              newSize = new Vector2 ((int)(logoSize.x * (tex.width / logoSize.x) / (tex.height / logoSize.y)), (int)logoSize.y);
          }
 
-         logoNewSize = new Vector2(newSize.x, newSize.y);
+         logoNewSize = newSize;
          logoTexture = tex;
 
          tab_DP.RefreshLogoImages();
@@ -846,8 +842,6 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
 
      void ResizeLogoMini(Texture2D tex)
      {
-         RectTransform rectTransform = logoMini.GetComponent<RectTransform>();
-         
          // Same rect-normalized fit as ResizeLogo, applied to the mini logo rect. The result is
          // also broadcast through OnChangeLogoMiniTexture.
          float texAspectRatio = (tex.width / logoMiniSize.x) / (tex.height / logoMiniSize.y);
@@ -861,10 +855,10 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
              newSizeLogoMini = new Vector2 ((int)(logoMiniSize.x * (tex.width / logoMiniSize.x) / (tex.height / logoMiniSize.y)), (int)logoMiniSize.y);
          }
 
-         logoMiniNewSize = new Vector2(newSizeLogoMini.x, newSizeLogoMini.y);
+         logoMiniNewSize = newSizeLogoMini;
          logoMiniTexture = tex;
          
-         OnChangeLogoMiniTexture?.Invoke(new Vector2(newSizeLogoMini.x, newSizeLogoMini.y), tex);
+         OnChangeLogoMiniTexture?.Invoke(newSizeLogoMini, tex);
      }
 
     public void Save()
@@ -891,9 +885,8 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
             tex.DeCompress();
             
             var imageByte = tex.EncodeToPNG();
-            var imageCount = imageByte.Length;
             imageBytesArray[i] = imageByte;
-            imageCountArray[i] = imageCount;
+            imageCountArray[i] = imageByte.Length;
         }
         // The sizes and the byte arrays are stored in parallel, index for index in
         // imagesToSaveLoadArray order.
