@@ -169,11 +169,11 @@ public class ExportDpDownloadManager : MonoBehaviour
     /// </summary>
     private async void DownloadPoolDataCsv()
     {
-        var fastDataDownloader = await CheckUrlToDownload(_poolDataUrls);
-        if (!string.IsNullOrEmpty(fastDataDownloader))
+        var downloadUrl = await CheckUrlToDownload(_poolDataUrls);
+        if (!string.IsNullOrEmpty(downloadUrl))
         {
-            Debug.Log("Faster Url pool is: " + fastDataDownloader);
-            StartCoroutine(GetCsvRequest(fastDataDownloader));
+            Debug.Log("Faster Url pool is: " + downloadUrl);
+            StartCoroutine(GetCsvRequest(downloadUrl));
         }
         else
         {
@@ -183,11 +183,11 @@ public class ExportDpDownloadManager : MonoBehaviour
 
     private async void DownloadCerfaPdf()
     {
-        var fastDataDownloader = await CheckUrlToDownload(_cerfaPdfUrls);
-        if (!string.IsNullOrEmpty(fastDataDownloader))
+        var downloadUrl = await CheckUrlToDownload(_cerfaPdfUrls);
+        if (!string.IsNullOrEmpty(downloadUrl))
         {
-            Debug.Log("Faster Url cerfa pdf is: " + fastDataDownloader);
-            StartCoroutine(GetCerfaPdfRequest(fastDataDownloader));
+            Debug.Log("Faster Url cerfa pdf is: " + downloadUrl);
+            StartCoroutine(GetCerfaPdfRequest(downloadUrl));
         }
         else
         {
@@ -197,11 +197,11 @@ public class ExportDpDownloadManager : MonoBehaviour
 
     private async void DownloadCerfaNumber()
     {
-        var fastDataDownloader = await CheckUrlToDownload(_cerfaNumberUrls);
-        if (!string.IsNullOrEmpty(fastDataDownloader))
+        var downloadUrl = await CheckUrlToDownload(_cerfaNumberUrls);
+        if (!string.IsNullOrEmpty(downloadUrl))
         {
-            Debug.Log("Faster Url cerfa number is: " + fastDataDownloader);
-            StartCoroutine(GetCerfaNumberRequest(fastDataDownloader));
+            Debug.Log("Faster Url cerfa number is: " + downloadUrl);
+            StartCoroutine(GetCerfaNumberRequest(downloadUrl));
         }
         else
         {
@@ -211,11 +211,11 @@ public class ExportDpDownloadManager : MonoBehaviour
 
     private async void DownloadDpPdfMaskImage()
     {
-        var fastDataDownloader = await CheckUrlToDownload(_dpPdfMaskImageUrls);
-        if (!string.IsNullOrEmpty(fastDataDownloader))
+        var downloadUrl = await CheckUrlToDownload(_dpPdfMaskImageUrls);
+        if (!string.IsNullOrEmpty(downloadUrl))
         {
-            Debug.Log("Faster Url DP mask pdf image is: " + fastDataDownloader);
-            StartCoroutine(GetDpMaskImageRequest(fastDataDownloader));
+            Debug.Log("Faster Url DP mask pdf image is: " + downloadUrl);
+            StartCoroutine(GetDpMaskImageRequest(downloadUrl));
         }
         else
         {
@@ -224,11 +224,11 @@ public class ExportDpDownloadManager : MonoBehaviour
     }
     private async void DownloadDpUrlCsv()
     {
-        var fastDataDownloader = await CheckUrlToDownload(_dpUrlCsvUrls);
-        if (!string.IsNullOrEmpty(fastDataDownloader))
+        var downloadUrl = await CheckUrlToDownload(_dpUrlCsvUrls);
+        if (!string.IsNullOrEmpty(downloadUrl))
         {
-            Debug.Log("Faster Url DP csv file is: " + fastDataDownloader);
-            StartCoroutine(GetDpUrlCsvRequest(fastDataDownloader));
+            Debug.Log("Faster Url DP csv file is: " + downloadUrl);
+            StartCoroutine(GetDpUrlCsvRequest(downloadUrl));
         }
         else
         {

@@ -194,12 +194,12 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
     
     public void ChangeImage(RawImage imageToReplace, Action<bool> onCompleted, RectTransform refRect = null)
     {
-        string s = NativePanels.OpenFileDialog(new[] { "jpg", "jpeg", "png", "*" });
+        string path = NativePanels.OpenFileDialog(new[] { "jpg", "jpeg", "png", "*" });
 
-        if (!string.IsNullOrEmpty(s))
+        if (!string.IsNullOrEmpty(path))
         {
             // The load coroutine reports whether the picture loaded once it has been assigned.
-            StartCoroutine(LoadStandaloneImg(s, imageToReplace, refRect, onCompleted));
+            StartCoroutine(LoadStandaloneImg(path, imageToReplace, refRect, onCompleted));
 
         }
         else
@@ -216,17 +216,17 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
     
     public void ChangeImage(RawImage imageToReplace)
     {
-        string s = NativePanels.OpenFileDialog(new[] { "jpg", "jpeg", "png", "*" });
+        string path = NativePanels.OpenFileDialog(new[] { "jpg", "jpeg", "png", "*" });
 
-        if (!string.IsNullOrEmpty(s))
+        if (!string.IsNullOrEmpty(path))
         {
-            StartCoroutine(LoadStandaloneImg(s, imageToReplace));
+            StartCoroutine(LoadStandaloneImg(path, imageToReplace));
         }
     }
 
-    IEnumerator LoadStandaloneImg(string s, RawImage imageToReplace, RectTransform refRect = null, Action<bool> onCompleted = null) 
+    IEnumerator LoadStandaloneImg(string path, RawImage imageToReplace, RectTransform refRect = null, Action<bool> onCompleted = null) 
     {
-        Uri uri = new Uri(s);
+        Uri uri = new Uri(path);
         using (WWW www = new WWW(uri.AbsoluteUri)) 
         {
             yield return www;
@@ -633,17 +633,17 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
     [Obsolete]
      public void ChangeImageDP3(RawImage imageToReplace)
      {
-         string s = NativePanels.OpenFileDialog(new[] { "jpg", "jpeg", "png", "*" });
+         string path = NativePanels.OpenFileDialog(new[] { "jpg", "jpeg", "png", "*" });
 
-         if (!string.IsNullOrEmpty(s))
+         if (!string.IsNullOrEmpty(path))
          {
-             StartCoroutine(LoadStandaloneImgDP3(s, imageToReplace));
+             StartCoroutine(LoadStandaloneImgDP3(path, imageToReplace));
          }
      }
      [Obsolete]
-     IEnumerator LoadStandaloneImgDP3(string s, RawImage imageToReplace) 
+     IEnumerator LoadStandaloneImgDP3(string path, RawImage imageToReplace) 
      {
-         Uri uri = new Uri(s);
+         Uri uri = new Uri(path);
          using (WWW www = new WWW(uri.AbsoluteUri)) 
          {
              yield return www;
@@ -674,20 +674,20 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
      [Obsolete]
     public void ChangePDF(int index)
      {
-         string s = NativePanels.OpenFileDialog(new[] { "pdf", "*" });
+         string path = NativePanels.OpenFileDialog(new[] { "pdf", "*" });
 
-         if (!string.IsNullOrEmpty(s))
+         if (!string.IsNullOrEmpty(path))
          {
              // Index is 1-based, so index 1 maps to listPDFToRepalce[0].
-             StartCoroutine(LoadStandalonePDF(s, listPDFToRepalce[index - 1]));
+             StartCoroutine(LoadStandalonePDF(path, listPDFToRepalce[index - 1]));
              OnChangePDFImage?.Invoke(index);
          }
      }
 
      [Obsolete]
-     private IEnumerator LoadStandalonePDF(string s, RawImage imageToReplace) 
+     private IEnumerator LoadStandalonePDF(string path, RawImage imageToReplace) 
      {
-         Uri uri = new Uri(s);
+         Uri uri = new Uri(path);
          using (WWW www = new WWW(uri.AbsoluteUri)) 
          {
              yield return www;
@@ -697,7 +697,7 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
                  PDFDocument document;
                  try
                  {
-                     document = new PDFDocument(s, "");    // If you don't know the password of the pdf file,
+                     document = new PDFDocument(path, "");    // If you don't know the password of the pdf file,
                                                                          // put an empty string instead
                                                                          // If you are unlucky and the PDF file does not load
                                                                          // (which could happen  because it is corrupted)
@@ -736,17 +736,17 @@ public class LaodPhoto : MonoBehaviour, ISaveLoadInterface
 
      public void ChangeLogo()
      {
-         string s = NativePanels.OpenFileDialog(new[] { "jpg", "jpeg", "png", "*" });
+         string path = NativePanels.OpenFileDialog(new[] { "jpg", "jpeg", "png", "*" });
 
-         if (!string.IsNullOrEmpty(s))
+         if (!string.IsNullOrEmpty(path))
          {
-             StartCoroutine(LoadStandaloneLogo(s));
+             StartCoroutine(LoadStandaloneLogo(path));
          }
      }
 
-     IEnumerator LoadStandaloneLogo(string s) 
+     IEnumerator LoadStandaloneLogo(string path) 
      {
-         Uri uri = new Uri(s);
+         Uri uri = new Uri(path);
          using (WWW www = new WWW(uri.AbsoluteUri)) 
          {
              yield return www;

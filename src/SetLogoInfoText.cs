@@ -19,9 +19,9 @@ public class SetLogoInfoText : MonoBehaviour
 	/// <summary>
 	/// Relies on Awake having cached the label; RequireComponent keeps the Text present.
 	/// </summary>
-	private void ChangeText(string s)
+	private void ChangeText(string value)
     {
-		text.text = s;
+		text.text = value;
     }
 
 	private void OnDestroy()
