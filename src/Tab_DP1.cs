@@ -445,7 +445,7 @@ public class Tab_DP1 : DpShapeSpawner
                     break;
                 }
 
-                ShapeDP shapeDp = result.gameObject.GetComponentInParent<ShapeDP>(); ;
+                ShapeDP shapeDp = result.gameObject.GetComponentInParent<ShapeDP>();
                 if (shapeDp != null)
                 {
                     WaitFrameToSelectShape(shapeDp.shapeType, shapeDp);
@@ -470,7 +470,7 @@ public class Tab_DP1 : DpShapeSpawner
             if (hit.collider != null)
             {
                 Debug.Log(hit.collider.gameObject.name);
-                LineShape lineShape = hit.collider.gameObject.GetComponentInParent<LineShape>(); ;
+                LineShape lineShape = hit.collider.gameObject.GetComponentInParent<LineShape>();
                 
                 if (lineShape != null && lineShape.IsLineCompleted())
                 {

@@ -10,7 +10,7 @@ namespace OneShot.UI
         private void Update()
         {
             // Scaling by deltaTime makes speed degrees per second, whatever the frame rate.
-            rectTransform.rotation *= Quaternion.Euler(0, 0, this.speed * Time.deltaTime);
+            rectTransform.rotation *= Quaternion.Euler(0, 0, speed * Time.deltaTime);
         }
     }
 }
