@@ -147,10 +147,10 @@ public class Tab_DP1 : DpShapeSpawner
         // Open cadastre URL
         cadastreLinkButton.onClick.AddListener(() =>
         {
-            string _cadastreUrl = GameManager.Instance.ExportDpDownloadManager.GetCadastreUrl();
-            if (!string.IsNullOrEmpty(_cadastreUrl))
+            string cadastreUrl = GameManager.Instance.ExportDpDownloadManager.GetCadastreUrl();
+            if (!string.IsNullOrEmpty(cadastreUrl))
             {
-                Application.OpenURL(_cadastreUrl);
+                Application.OpenURL(cadastreUrl);
             }
         });
 
